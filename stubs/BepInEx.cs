@@ -70,7 +70,7 @@ namespace BepInEx.Configuration
             Value = value;
         }
 
-        public T Value { get; set; }
+        public T Value { get; }
     }
 
     public struct KeyboardShortcut

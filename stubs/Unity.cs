@@ -9,8 +9,6 @@ namespace UnityEngine
 {
     public class Object
     {
-        /// <summary>Takes a GameObject's behaviours out of the frame loop.</summary>
-        public static void Destroy(Object obj) => Loop.s_live.RemoveAll(behaviour => behaviour.gameObject == obj);
     }
 
     public class Component : Object

@@ -16,7 +16,7 @@ public class PluginTests : System.IDisposable
     private const string Night = "💡 Dverger Circlet: night mode (on)";
     private const string Day = "💡 Dverger Circlet: day mode (off)";
 
-    private readonly GameObject m_host = new GameObject();
+    private DvergrLightControlPlugin m_plugin;
     private readonly Player m_me;
     private readonly Player m_ally;
     private readonly Light m_myLight;
@@ -37,7 +37,12 @@ public class PluginTests : System.IDisposable
         Player.m_localPlayer = m_me;
     }
 
-    public void Dispose() => UnityEngine.Object.Destroy(m_host);
+    /// <summary>A disabled behaviour gets no more frames, so the next test's plugin runs alone.</summary>
+    public void Dispose()
+    {
+        if (m_plugin != null)
+            m_plugin.enabled = false;
+    }
 
     private static (Player, Light) NewPlayer()
     {
@@ -54,7 +59,7 @@ public class PluginTests : System.IDisposable
     {
         if (config != null)
             File.WriteAllText(ConfigPath, config);
-        m_host.AddComponent<DvergrLightControlPlugin>();
+        m_plugin = new GameObject().AddComponent<DvergrLightControlPlugin>();
     }
 
     private static void Frames(int count, params KeyCode[] keys)
