@@ -7,11 +7,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public class Object
-    {
-    }
-
-    public class Component : Object
+    public class Component
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
@@ -51,7 +47,7 @@ namespace UnityEngine
     {
     }
 
-    public class Sprite : Object
+    public class Sprite
     {
     }
 
@@ -72,7 +68,7 @@ namespace UnityEngine
         }
     }
 
-    public class GameObject : Object
+    public class GameObject
     {
         internal readonly List<Component> m_components = new List<Component>();
 
